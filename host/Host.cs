@@ -13,10 +13,12 @@ public class Host
 	readonly StringWriter output = new StringWriter();
 
 	/// <summary>
-	/// A new run of the game, with its PlayerPrefs and ranking databases in dataPath.
+	/// A new run of the game, with its PlayerPrefs and ranking databases in dataPath; Rankings
+	/// goes to serverUrl when one is given.
 	/// </summary>
-	public Host(string dataPath)
+	public Host(string dataPath, string serverUrl = null)
 	{
+		Scenes.serverUrl = serverUrl;
 		Application.persistentDataPath = dataPath;
 		Application.quitting = false;
 		Debug.output = output;
@@ -92,7 +94,9 @@ public class Host
 	static void Main(string[] args)
 	{
 		Console.OutputEncoding = Encoding.UTF8;
-		Host host = new Host(Application.persistentDataPath);
+		// --online: the ranking server's stand-in on a free port of 127.0.0.1.
+		RankingServer server = Array.IndexOf(args, "--online") >= 0 ? new RankingServer() : null;
+		Host host = new Host(Application.persistentDataPath, server?.url);
 		Console.Write(host.Do(string.Empty));
 		string line;
 		while (!host.quit && (line = Console.ReadLine()) != null && line.Trim() != "quit") Console.Write(host.Do(line));

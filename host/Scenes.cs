@@ -7,6 +7,7 @@ using UnityEngine.UI;
 
 static class Scenes
 {
+	internal static string serverUrl;
 	static readonly Color main = new Color(0.1f, 0.4f, 0.7f), light = new Color(0.9f, 0.9f, 0.9f), grey = new Color(0.5f, 0.5f, 0.5f);
 	static readonly Color red = new Color(0.8f, 0.2f, 0.2f), green = new Color(0.2f, 0.7f, 0.3f);
 
@@ -216,6 +217,7 @@ static class Scenes
 	{
 		Localized(Label("Title"), "ranking");
 		Rankings r = Add<Rankings>("Rankings");
+		if (serverUrl != null) r.serverUrl = serverUrl;
 		r.score = Label("Score");
 		r.timming = Label("Time");
 		string[] tabs = { "Facil", "Normal", "Dificil" };

@@ -28,6 +28,8 @@ public class Rankings : MonoBehaviour
     private DataServiceRanking sd;
     public Color mainColor;
     public Image gear;
+    // The ranking server's address.
+    public string serverUrl = "https://quiz-api.example/api.php/SayMyName";
 
     void Start () {
         ds = new DataServiceRanking("DataBaseSend.db");
@@ -96,7 +98,7 @@ public class Rankings : MonoBehaviour
             // Blocks exiting while the upload runs, but only when a gear is assigned.
             Exit.exitAllowed = false;
         }
-        string urlToken = "https://quiz-api.example/api.php/SayMyName";
+        string urlToken = serverUrl;
         WWW tokenRequest = new WWW(urlToken);
         // This first request only probes reachability, and any error is treated as offline.
         yield return tokenRequest;
@@ -118,7 +120,7 @@ public class Rankings : MonoBehaviour
             log("Saved Post");
         }
         else {
-            urlToken = "https://quiz-api.example/api.php/SayMyName";
+            urlToken = serverUrl;
             WWWForm form = new WWWForm();
             form.AddField("user", inputName.text);
             form.AddField("institute", inputInstitute.text);
@@ -148,7 +150,7 @@ public class Rankings : MonoBehaviour
     IEnumerator POST(string user,string institute, string country, int score, int time,int dificulty)
     {
         log("Started Saved Post");
-        string urlToken = "https://quiz-api.example/api.php/SayMyName";
+        string urlToken = serverUrl;
         WWW tokenRequest = new WWW(urlToken);
         yield return tokenRequest;
 
@@ -156,7 +158,7 @@ public class Rankings : MonoBehaviour
             log("Connection Error While Uploading Saved");
         }
         else {
-            urlToken = "https://quiz-api.example/api.php/SayMyName";
+            urlToken = serverUrl;
             WWWForm form = new WWWForm();
             form.AddField("user", user);
             form.AddField("institute", institute);
@@ -174,7 +176,7 @@ public class Rankings : MonoBehaviour
     IEnumerator GET() {
         log("Started Get");
         drawScore();
-        string urlToken = "https://quiz-api.example/api.php/SayMyName";
+        string urlToken = serverUrl;
         WWW tokenRequest = new WWW(urlToken);
         log("Esperando retorno");
         yield return tokenRequest;
@@ -207,7 +209,7 @@ public class Rankings : MonoBehaviour
             }
             for (int j = 0; j < 3; j++) {
                 // Top 10 for one difficulty, ordered by Score descending and then by Time.
-                urlToken = string.Format("https://quiz-api.example/api.php/SayMyName?transform=1&order[]=Score,desc&order[]=Time&page=1,10&filter=Dificulty,eq,{0}" ,(j+1));
+                urlToken = string.Format(serverUrl + "?transform=1&order[]=Score,desc&order[]=Time&page=1,10&filter=Dificulty,eq,{0}" ,(j+1));
                 tokenRequest = new WWW(urlToken);
                 yield return tokenRequest;
                 string rank = tokenRequest.text;

@@ -15,7 +15,7 @@ namespace Quiz.Tests
 	public class GameTests : IDisposable
 	{
 		readonly string dir = Directory.CreateTempSubdirectory().FullName;
-		readonly Host host;
+		Host host;
 		string screen;
 
 		public GameTests()
@@ -44,10 +44,12 @@ namespace Quiz.Tests
 
 		void ToModes() { Do("click en", "click Play", "toggle Substitution", "click Next"); }
 
-		// Fifteen right answers, checking the level of each question by progress.
-		void PlayQuiz()
+		// Fifteen right answers, checking the level of each question by progress; again, the
+		// language and group are still chosen.
+		void PlayQuiz(bool again = false)
 		{
-			ToModes();
+			if (again) Do("click Play", "click Next");
+			else ToModes();
 			Do("click Begin");
 			for (int i = 1; i <= 15; i++) {
 				Assert.Contains("Progress: " + i + "/15", screen);
@@ -203,6 +205,27 @@ namespace Quiz.Tests
 			Do("click Normal");
 			Assert.Contains("RankingNormal: \n", screen);
 			Assert.DoesNotContain("RankingFacil", screen);
+		}
+
+		[Fact]
+		public void RankingsOnlineReplayKeptResultsAndShowTheServersOrder()
+		{
+			PlayQuiz();
+			Ranking ann = new Ranking { user = "Ann", Score = PlayerPrefs.GetInt("Score"), Time = PlayerPrefs.GetInt("Time") };
+			Do("type Name Ann", "type Institute UFX", "type Country Brazil", "click Send");
+			using (RankingServer server = new RankingServer()) {
+				host = new Host(dir, server.url);
+				Do(string.Empty);
+				PlayQuiz(true);
+				Assert.Contains("Posted Save", screen);
+				Assert.Equal(0, new DataServiceRanking("DataBaseSend.db").Count());
+				Assert.Matches("RankingFacil: 1: Ann - UFX - Brazil - [0-9]+ - [0-9]+\n\n", Do("click Refresh"));
+				Ranking bob = new Ranking { user = "Bob", Score = PlayerPrefs.GetInt("Score"), Time = PlayerPrefs.GetInt("Time") };
+				bool annFirst = ann.Score > bob.Score || (ann.Score == bob.Score && ann.Time <= bob.Time);
+				Do("type Name Bob", "click Send");
+				Assert.Matches("RankingFacil: 1: " + (annFirst ? "Ann" : "Bob") + " .*\n2: " + (annFirst ? "Bob" : "Ann") + " .*\n\n", screen);
+				Assert.Contains("RankingNormal: \n", Do("click Normal"));
+			}
 		}
 
 		[Fact]
