@@ -21,9 +21,10 @@ public class Exit : MonoBehaviour {
 	}
 
     public void exit(){
-        // Other scenes return to build index 1; from scene 1, or when exitAllowed is false, the
-        // app quits.
-        if (SceneManager.GetActiveScene().buildIndex != 1 && exitAllowed){
+        // While exitAllowed is false nothing happens; otherwise other scenes return to build
+        // index 1, and from scene 1 the app quits.
+        if (!exitAllowed) return;
+        if (SceneManager.GetActiveScene().buildIndex != 1){
             SceneManager.LoadScene(1);
         } else {
     		Application.Quit();           

@@ -235,6 +235,10 @@ namespace Quiz.Tests
 			Assert.Contains("OpenURL https://", Do("click Site"));
 			Assert.Contains("== Start", Do("click Play", "click Back"));
 			Do("click Play");
+			// Rankings blocks leaving while an upload runs.
+			Exit.exitAllowed = false;
+			Assert.Contains("== Grupos", Do("key Escape"));
+			Exit.exitAllowed = true;
 			Assert.Contains("== Start", Do("key Escape"));
 			Do("click Exit");
 			Assert.True(host.quit);
