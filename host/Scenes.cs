@@ -36,9 +36,9 @@ static class Scenes
 
 	static void Localized(Text text, string key) { text.gameObject.AddComponent<LocalizedText>().key = key; }
 
-	static Button Button(string name, string label, Action onClick = null, Transform parent = null, bool active = true)
+	static Button Button(string name, string label, Action onClick = null, Transform parent = null)
 	{
-		GameObject g = Object(name, parent, active);
+		GameObject g = Object(name, parent);
 		g.AddComponent<Image>().color = main;
 		Button b = g.AddComponent<Button>();
 		Label("Label", label, g.transform);
