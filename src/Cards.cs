@@ -206,6 +206,8 @@ public class Cards : MonoBehaviour {
             // inside that rect.
             if (img.width == img.height){
                 imagem.transform.localScale = new Vector3(2,1,1);
+            } else {
+                imagem.transform.localScale = Vector3.one;
             }
 			imagem.preserveAspect = true;
 
@@ -223,6 +225,8 @@ public class Cards : MonoBehaviour {
 				respostas[i].GetComponent<Image>().sprite = tmp;
                 if (img.width == img.height){
                     respostas[i].GetComponent<Image>().transform.localScale = new Vector3(2,1,1);
+                } else {
+                    respostas[i].GetComponent<Image>().transform.localScale = Vector3.one;
                 }
 				respostas[i].GetComponent<Image>().preserveAspect = true;
 			} else {
@@ -246,6 +250,8 @@ public class Cards : MonoBehaviour {
 			} 
 		}
 		if (card.correta == ((char)('a'+i)).ToString()) {
+			// Adds the seconds used on this question: with a 45 s limit and 30 s left, it adds 15.
+			timeSpend += (15 + 15*difficulty) - timeLeft;
 			// Progreso 14 means this is the fifteenth correct answer. LoadScene does not end the
 			// method, so the lines below still run.
 			if (PlayerPrefs.GetInt("Progreso") >= 14){ 
@@ -256,8 +262,6 @@ public class Cards : MonoBehaviour {
 			PlayerPrefs.SetInt("Progreso",PlayerPrefs.GetInt("Progreso")+1);
 			respostas[i].image.color = green;
 			respostas[i].GetComponentsInParent<Image>()[1].color = green;
-			// Adds the seconds used on this question: with a 45 s limit and 30 s left, it adds 15.
-			timeSpend += (15 + 15*difficulty) - timeLeft;
             if (PlayerPrefs.GetInt("Som",1) == 1){
                 som.PlayOneShot(success);
             }
@@ -473,8 +477,9 @@ public class Cards : MonoBehaviour {
 
 	//metodos do zoom da imagem
 	public void zoom(){
-		// Relies on the child order under zoomLayer: the third Image found receives the picture.
-		Image zImage = zoomLayer.GetComponentsInChildren<Image>()[2];
+		// Relies on the child order under zoomLayer: the third Image found, inactive ones included
+		// as the layer is closed, receives the picture.
+		Image zImage = zoomLayer.GetComponentsInChildren<Image>(true)[2];
 		if (Resources.Load(loadAsset(card.img_url)) != null){ 
 			zImage.gameObject.SetActive(true);
 			Texture2D img = Resources.Load(loadAsset(card.img_url)) as Texture2D;

@@ -130,9 +130,12 @@ public class Rankings : MonoBehaviour
             form.AddField("Dificulty", 4- PlayerPrefs.GetInt("Chances"));
             // Score is removed before the upload, so Sender's nonzero-Score check stops the same
             // result being sent twice.
+            int points = PlayerPrefs.GetInt("Score");
             PlayerPrefs.DeleteKey("Score");
             tokenRequest = new WWW(urlToken, form);
             yield return tokenRequest;
+            // A refused upload waits in DataBaseSend, as an offline one does.
+            if (tokenRequest.error != null) ds.CreateRanking(inputName.text, inputInstitute.text, inputCountry.text, points, PlayerPrefs.GetInt("Time"), 4 - PlayerPrefs.GetInt("Chances"));
             // Refreshes so the new entry shows.
             StartCoroutine(GET());
             if (gear != null) {
@@ -144,8 +147,8 @@ public class Rankings : MonoBehaviour
     }
 
     /// <summary>
-    /// Replays one saved upload with no UI changes. If the probe fails, nothing is written
-    /// anywhere.
+    /// Replays one saved upload with no UI changes. If the probe or the upload fails, the result
+    /// goes back to DataBaseSend, and no GET is started that would replay it at once.
     /// </summary>
     IEnumerator POST(string user,string institute, string country, int score, int time,int dificulty)
     {
@@ -156,6 +159,7 @@ public class Rankings : MonoBehaviour
 
         if (tokenRequest.error != null) {
             log("Connection Error While Uploading Saved");
+            ds.CreateRanking(user, institute, country, score, time, dificulty);
         }
         else {
             urlToken = serverUrl;
@@ -168,6 +172,10 @@ public class Rankings : MonoBehaviour
             form.AddField("Dificulty", dificulty);
             tokenRequest = new WWW(urlToken, form);
             yield return tokenRequest;
+            if (tokenRequest.error != null) {
+                ds.CreateRanking(user, institute, country, score, time, dificulty);
+                yield break;
+            }
             StartCoroutine(GET());
             log("Posted Save");
         }
@@ -204,7 +212,7 @@ public class Rankings : MonoBehaviour
             foreach (Ranking r in PendentUploads) {
                 StartCoroutine(POST(r.user, r.institute, r.country, r.Score, r.Time, r.Dificulty));
                 // The record leaves DataBaseSend as soon as its upload coroutine is started, not
-                // when that upload finishes.
+                // when that upload finishes; a failed upload puts it back.
                 ds.RemoveRanking(r.id);
             }
             for (int j = 0; j < 3; j++) {
@@ -213,11 +221,12 @@ public class Rankings : MonoBehaviour
                 tokenRequest = new WWW(urlToken);
                 yield return tokenRequest;
                 string rank = tokenRequest.text;
-                // A "Not found" or HTML body means no JSON arrived. A fresh GET is started while
-                // this loop moves on to the next difficulty.
+                // A "Not found" or HTML body means no JSON arrived. A fresh GET is started in place
+                // of this one, which stops before the cache is touched again.
                 if (rank.Contains("Not found") || rank.Contains("<html>")) { //Json não carregado 404
                     log("Retrying Get");
                     StartCoroutine(GET());
+                    yield break;
                 }
                 else {
                     log(rank);

@@ -8,7 +8,7 @@ public class Snapshot : MonoBehaviour
             Debug.Log("Click");
             // Adding Time.fixedTime to the scene name keeps shots taken at different moments from
             // overwriting each other.
-            Application.CaptureScreenshot(@"C:\Users\Player\Documents\"+ SceneManager.GetActiveScene().name + Time.fixedTime + ".png");
+            Application.CaptureScreenshot(Application.persistentDataPath + "/" + SceneManager.GetActiveScene().name + Time.fixedTime + ".png");
         }
     }
 }

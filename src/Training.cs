@@ -111,6 +111,7 @@ public class Training : MonoBehaviour {
 			imagem.sprite = m;
 			// Square pictures get twice the width on the x axis.
 			if(t.width==t.height) imagem.transform.localScale = new Vector3(2,1,1);
+			else imagem.transform.localScale = Vector3.one;
 			imagem.preserveAspect = true;
 		}else{ imagem.transform.localScale = Vector3.one; imagem.transform.parent.gameObject.SetActive(false); }
 
@@ -123,6 +124,7 @@ public class Training : MonoBehaviour {
 			Sprite m = Sprite.Create(t,new Rect(0,0,t.width,t.height),new Vector2(0.5f,0.5f),100.0f);
 			respostas[i].GetComponent<Image>().sprite = m;
 			if(t.width==t.height) respostas[i].GetComponent<Image>().transform.localScale = new Vector3(2,1,1);
+			else respostas[i].GetComponent<Image>().transform.localScale = Vector3.one;
 			respostas[i].GetComponent<Image>().preserveAspect = true;
 			
 		}else{
@@ -234,7 +236,7 @@ public class Training : MonoBehaviour {
 	}
 
 	public void zoom(){
-		Image z = zoomLayer.GetComponentsInChildren<Image>()[2];
+		Image z = zoomLayer.GetComponentsInChildren<Image>(true)[2];
 		if(Resources.Load(loadAsset(card.img_url))){
 			z.gameObject.SetActive(true);
 			Texture2D t = Resources.Load(loadAsset(card.img_url)) as Texture2D;

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -40,6 +43,18 @@ namespace Quiz.Tests
 			Card card = new DataServiceCard(PlayerPrefs.GetString("Database")).GetCards().First(c => c.enunciado == Line("Question"));
 			string text = card.getEnunciado(card.correta[0] - 'a');
 			return Enumerable.Range(1, 4).Select(i => "Answer" + i).First(b => screen.Contains("[" + b + "] " + text + " #") == right && screen.Contains("[" + b + "]"));
+		}
+
+		static T InScene<T>() where T : Component { return SceneManager.roots.Select(g => g.GetComponent<T>()).First(c => c != null); }
+
+		// Marks every other card as used, so that the command brings up card id; gives back the
+		// scale of its picture.
+		Vector3 Show(List<int> order, int id, string command, Image picture)
+		{
+			order.Clear();
+			order.AddRange(new DataServiceCard(PlayerPrefs.GetString("Database")).GetCards().Select(c => c.id).Where(c => c != id));
+			Do(command);
+			return picture.transform.localScale;
 		}
 
 		void ToModes() { Do("click en", "click Play", "toggle Substitution", "click Next"); }
@@ -187,6 +202,24 @@ namespace Quiz.Tests
 			Assert.Contains("[Continue] You got 20 of 30 right!", screen);
 			Assert.Contains("== Grupos", Do("click Continue"));
 			Assert.Contains("== Start", Do("click Next", "click Begin", "click Stop", "click Yes"));
+		}
+
+		[Fact]
+		public void OnlySquarePicturesAreStretched()
+		{
+			// Addition holds square pictures in cards 44 (level 2) and 57 (level 3), wide ones in
+			// cards 31 (level 1) and 53 (level 3).
+			Do("click en", "click Play", "toggle Addition", "click Next", "click Begin");
+			Cards quiz = InScene<Cards>();
+			for (int i = 0; i < 11; i++) Do("click " + Answer(true), "click Continue");
+			Assert.Equal(new Vector3(2, 1, 1), Show(quiz.order, 57, "click Skip", quiz.imagem));
+			Assert.Equal(Vector3.one, Show(quiz.order, 53, "click Skip", quiz.imagem));
+
+			Do("click Stop", "click Yes", "click Play", "click Next", "toggle Treino", "click Begin", "click Answer1");
+			Training training = InScene<Training>();
+			Assert.Equal(new Vector3(2, 1, 1), Show(training.order, 44, "click Continue", training.imagem));
+			Do("click Answer1");
+			Assert.Equal(Vector3.one, Show(training.order, 31, "click Continue", training.imagem));
 		}
 
 		[Fact]

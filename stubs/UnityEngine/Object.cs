@@ -72,11 +72,12 @@ namespace UnityEngine
 		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
 
-		// Self first, then the descendants in order.
-		public T[] GetComponentsInChildren<T>()
+		// Self first, then the descendants in order; as in Unity, inactive objects only when
+		// includeInactive is true.
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
-			List<T> found = components.OfType<T>().ToList();
-			foreach (Transform child in transform.children) found.AddRange(child.gameObject.GetComponentsInChildren<T>());
+			List<T> found = includeInactive || activeInHierarchy ? components.OfType<T>().ToList() : new List<T>();
+			foreach (Transform child in transform.children) found.AddRange(child.gameObject.GetComponentsInChildren<T>(includeInactive));
 			return found.ToArray();
 		}
 

@@ -52,7 +52,7 @@ namespace UnityEngine.SceneManagement
 
 		static List<MonoBehaviour> Behaviours()
 		{
-			return roots.ToArray().SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>()).ToList();
+			return roots.ToArray().SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>(true)).ToList();
 		}
 
 		internal static void Run(MonoBehaviour owner, IEnumerator steps)
