@@ -63,9 +63,6 @@ public class Cards : MonoBehaviour {
         timeLeft = 15 + 15*difficulty;
 		som = GetComponent<AudioSource>();
 
-		//start the in game debug
-		GUIStyle style = new GUIStyle();
-		style.richText = true;
 		cards = new DataServiceCard(PlayerPrefs.GetString("Database"));
         order = new List<int>();
 

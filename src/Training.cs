@@ -32,8 +32,6 @@ public class Training : MonoBehaviour {
 	// iniciar os eventos do jogo
 	void Start () {
 		som = GetComponent<AudioSource>();
-		GUIStyle padraoGui = new GUIStyle();
-		padraoGui.richText = true;
 		cards = new DataServiceCard(PlayerPrefs.GetString("Database"));
 		order = new List<int>();
 		timer = Time.time;

@@ -193,7 +193,6 @@ namespace UnityEngine
 
 	public class GUIStyle
 	{
-		public bool richText;
 		public GUIStyleState normal = new GUIStyleState();
 	}
 
