@@ -68,13 +68,12 @@ public class Cards : MonoBehaviour {
 
         timer = Time.time;
 
-		int cc = difficulty;
 		PlayerPrefs.SetInt("Score",0);
 		PlayerPrefs.SetInt("Progreso", 0);
 
-        PlayerPrefs.SetInt("help_pula",cc);
-		PlayerPrefs.SetInt("help_metade",cc);
-		PlayerPrefs.SetInt("help_universitarios",cc);
+        PlayerPrefs.SetInt("help_pula",difficulty);
+		PlayerPrefs.SetInt("help_metade",difficulty);
+		PlayerPrefs.SetInt("help_universitarios",difficulty);
 
 		HCount_universitarios.text = PlayerPrefs.GetInt("help_universitarios").ToString();
 		HCount_metade.text = PlayerPrefs.GetInt("help_metade").ToString();
@@ -408,9 +407,9 @@ public class Cards : MonoBehaviour {
         var grupos = new List<int> ();
         data = JSON.Parse (PlayerPrefs.GetString ("Grupos"));
         for (int i = 0; i < data["Grupos"].Count; i++) {
-            grupos.Add ((int)data["Grupos"][i]);
+            grupos.Add (data["Grupos"][i]);
         }
-        int grupoCont = grupos.ToArray().Length;
+        int grupoCont = grupos.Count;
         int count = cards.GetGroups().Count();
         if (grupoCont == 0) {
             grupoCont = count;
@@ -440,12 +439,12 @@ public class Cards : MonoBehaviour {
         var grupos = new List<int> ();
         data = JSON.Parse (PlayerPrefs.GetString ("Grupos"));
         for (int i = 0; i < data["Grupos"].Count; i++) {
-            grupos.Add ((int)data["Grupos"][i]);
+            grupos.Add (data["Grupos"][i]);
         }
-        int grupp = grupos.ToArray().Length;
+        int grupoCont = grupos.Count;
         int count = cards.GetGroups().Count();
-        if (grupp == 0) {
-            grupp = count;
+        if (grupoCont == 0) {
+            grupoCont = count;
         }
 
         string di = " ";

@@ -132,8 +132,8 @@ public class Training : MonoBehaviour {
 		   }
 		}
 		
-		// The answer letter maps to an index by subtracting 97, so "a" gives 0 and "d" gives 3.
-		log (card.getEnunciado (card.correta.ToCharArray()[0]-97)+" "+card.correta.ToUpper());
+		// The answer letter maps to an index by subtracting 'a', so "a" gives 0 and "d" gives 3.
+		log (card.getEnunciado (card.correta[0]-'a')+" "+card.correta.ToUpper());
 	}
 
 	// metodo da confirmação
@@ -145,9 +145,9 @@ public class Training : MonoBehaviour {
 
 		// Results are stored by question number so the progress strip and final score can read
 		// them later.
-		correct[pointer] = card.correta == ((char)(i+97)).ToString();
+		correct[pointer] = card.correta == ((char)('a'+i)).ToString();
 
-		if(card.correta == ((char)(i+97)).ToString()){
+		if(card.correta == ((char)('a'+i)).ToString()){
 			PlayerPrefs.SetInt("Progreso",PlayerPrefs.GetInt("Progreso")+1);
 
 			respostas[i].image.color = green;
@@ -157,8 +157,8 @@ public class Training : MonoBehaviour {
 		}else{
 			respostas[i].image.color = red;
 			// On a wrong answer the right button is also shown in green.
-			respostas[card.correta.ToCharArray()[0]-97].image.color = green;
-			respostas[card.correta.ToCharArray()[0]-97].GetComponentsInParent<Image>()[1].color = green;
+			respostas[card.correta[0]-'a'].image.color = green;
+			respostas[card.correta[0]-'a'].GetComponentsInParent<Image>()[1].color = green;
 			respostas[i].GetComponentsInParent<Image>()[1].color = red;
 			if(PlayerPrefs.GetInt("Som", 1)==1)som.PlayOneShot(failure);
 		}
@@ -181,7 +181,7 @@ public class Training : MonoBehaviour {
 			vg.Add(json["Grupos"][i].AsInt);
 		}
 
-		int total = vg.ToArray().Length;
+		int total = vg.Count;
 		int reais = 0;
 		foreach(Group a in cards.GetGroups()) reais++;
 		if(total==0) total = reais;
