@@ -24,16 +24,16 @@ public class Rankings : MonoBehaviour
     public InputField inputCountry;
     public Button sendButton;
     public Button refreshButton;
-    private DataServiceRanking ds;
-    private DataServiceRanking sd;
+    private DataServiceRanking sendDb;
+    private DataServiceRanking getDb;
     public Color mainColor;
     public Image gear;
     // The ranking server's address.
     public string serverUrl = "https://quiz-api.example/api.php/SayMyName";
 
     void Start () {
-        ds = new DataServiceRanking("DataBaseSend.db");
-        sd = new DataServiceRanking("DataBaseGet.db");
+        sendDb = new DataServiceRanking("DataBaseSend.db");
+        getDb = new DataServiceRanking("DataBaseGet.db");
         drawScore();
         inputName.text = PlayerPrefs.GetString("LastUser");
         inputInstitute.text = PlayerPrefs.GetString("LastInstitute");
@@ -98,18 +98,17 @@ public class Rankings : MonoBehaviour
             // Blocks exiting while the upload runs, but only when a gear is assigned.
             Exit.exitAllowed = false;
         }
-        string urlToken = serverUrl;
-        WWW tokenRequest = new WWW(urlToken);
+        WWW request = new WWW(serverUrl);
         // This first request only probes reachability, and any error is treated as offline.
-        yield return tokenRequest;
+        yield return request;
 
-        if (tokenRequest.error != null) {
+        if (request.error != null) {
             log("Connection Error POST");
             // Dificulty = 4 - Chances, so Facil (3) stores 1 and Dificil (1) stores 3. Offline,
             // the result goes to both the pending store and the cache, so it appears in the local
             // ranking at once.
-            ds.CreateRanking(inputName.text,inputInstitute.text,inputCountry.text,PlayerPrefs.GetInt("Score"),PlayerPrefs.GetInt("Time"), 4 - PlayerPrefs.GetInt("Chances"));
-            sd.CreateRanking(inputName.text, inputInstitute.text, inputCountry.text, PlayerPrefs.GetInt("Score"), PlayerPrefs.GetInt("Time"), 4 - PlayerPrefs.GetInt("Chances"));
+            sendDb.CreateRanking(inputName.text,inputInstitute.text,inputCountry.text,PlayerPrefs.GetInt("Score"),PlayerPrefs.GetInt("Time"), 4 - PlayerPrefs.GetInt("Chances"));
+            getDb.CreateRanking(inputName.text, inputInstitute.text, inputCountry.text, PlayerPrefs.GetInt("Score"), PlayerPrefs.GetInt("Time"), 4 - PlayerPrefs.GetInt("Chances"));
             PlayerPrefs.SetInt("Time", 0);
             drawScore();
             PlayerPrefs.DeleteKey("Score");
@@ -120,7 +119,6 @@ public class Rankings : MonoBehaviour
             log("Saved Post");
         }
         else {
-            urlToken = serverUrl;
             WWWForm form = new WWWForm();
             form.AddField("user", inputName.text);
             form.AddField("institute", inputInstitute.text);
@@ -132,10 +130,10 @@ public class Rankings : MonoBehaviour
             // result being sent twice.
             int points = PlayerPrefs.GetInt("Score");
             PlayerPrefs.DeleteKey("Score");
-            tokenRequest = new WWW(urlToken, form);
-            yield return tokenRequest;
+            request = new WWW(serverUrl, form);
+            yield return request;
             // A refused upload waits in DataBaseSend, as an offline one does.
-            if (tokenRequest.error != null) ds.CreateRanking(inputName.text, inputInstitute.text, inputCountry.text, points, PlayerPrefs.GetInt("Time"), 4 - PlayerPrefs.GetInt("Chances"));
+            if (request.error != null) sendDb.CreateRanking(inputName.text, inputInstitute.text, inputCountry.text, points, PlayerPrefs.GetInt("Time"), 4 - PlayerPrefs.GetInt("Chances"));
             // Refreshes so the new entry shows.
             StartCoroutine(GET());
             if (gear != null) {
@@ -153,16 +151,14 @@ public class Rankings : MonoBehaviour
     IEnumerator POST(string user,string institute, string country, int score, int time,int dificulty)
     {
         log("Started Saved Post");
-        string urlToken = serverUrl;
-        WWW tokenRequest = new WWW(urlToken);
-        yield return tokenRequest;
+        WWW request = new WWW(serverUrl);
+        yield return request;
 
-        if (tokenRequest.error != null) {
+        if (request.error != null) {
             log("Connection Error While Uploading Saved");
-            ds.CreateRanking(user, institute, country, score, time, dificulty);
+            sendDb.CreateRanking(user, institute, country, score, time, dificulty);
         }
         else {
-            urlToken = serverUrl;
             WWWForm form = new WWWForm();
             form.AddField("user", user);
             form.AddField("institute", institute);
@@ -170,10 +166,10 @@ public class Rankings : MonoBehaviour
             form.AddField("Score", score);
             form.AddField("Time", time);
             form.AddField("Dificulty", dificulty);
-            tokenRequest = new WWW(urlToken, form);
-            yield return tokenRequest;
-            if (tokenRequest.error != null) {
-                ds.CreateRanking(user, institute, country, score, time, dificulty);
+            request = new WWW(serverUrl, form);
+            yield return request;
+            if (request.error != null) {
+                sendDb.CreateRanking(user, institute, country, score, time, dificulty);
                 yield break;
             }
             StartCoroutine(GET());
@@ -184,17 +180,16 @@ public class Rankings : MonoBehaviour
     IEnumerator GET() {
         log("Started Get");
         drawScore();
-        string urlToken = serverUrl;
-        WWW tokenRequest = new WWW(urlToken);
+        WWW request = new WWW(serverUrl);
         log("Esperando retorno");
-        yield return tokenRequest;
+        yield return request;
         // Offline, each tab is filled from the local cache.
-        if (tokenRequest.error != null) {
+        if (request.error != null) {
             log("tokenRequest request has error");
             //Button = Dificuldade 1;2;3
             for (int j = 0; j < 3; j++){
                 // Tab j lists Dificulty j+1.
-                IEnumerable<Ranking> enm = sd.GetRanking(j+1);
+                IEnumerable<Ranking> enm = getDb.GetRanking(j+1);
                 log("Connection Error GET");
                 ranking[j].text = string.Empty;
                 int i = 0;
@@ -207,20 +202,20 @@ public class Rankings : MonoBehaviour
         }
         else {
             log("tokenRequest request is good");
-            IEnumerable<Ranking> PendentUploads = ds.GetRanking();
-            log(ds.Count().ToString());
+            IEnumerable<Ranking> PendentUploads = sendDb.GetRanking();
+            log(sendDb.Count().ToString());
             foreach (Ranking r in PendentUploads) {
                 StartCoroutine(POST(r.user, r.institute, r.country, r.Score, r.Time, r.Dificulty));
                 // The record leaves DataBaseSend as soon as its upload coroutine is started, not
                 // when that upload finishes; a failed upload puts it back.
-                ds.RemoveRanking(r.id);
+                sendDb.RemoveRanking(r.id);
             }
             for (int j = 0; j < 3; j++) {
                 // Top 10 for one difficulty, ordered by Score descending and then by Time.
-                urlToken = string.Format(serverUrl + "?transform=1&order[]=Score,desc&order[]=Time&page=1,10&filter=Dificulty,eq,{0}" ,(j+1));
-                tokenRequest = new WWW(urlToken);
-                yield return tokenRequest;
-                string rank = tokenRequest.text;
+                string url = string.Format(serverUrl + "?transform=1&order[]=Score,desc&order[]=Time&page=1,10&filter=Dificulty,eq,{0}" ,(j+1));
+                request = new WWW(url);
+                yield return request;
+                string rank = request.text;
                 // A "Not found" or HTML body means no JSON arrived. A fresh GET is started in place
                 // of this one, which stops before the cache is touched again.
                 if (rank.Contains("Not found") || rank.Contains("<html>")) { //Json não carregado 404
@@ -234,14 +229,14 @@ public class Rankings : MonoBehaviour
                     log(rank);
                     // CreateDB runs only before the first difficulty is written, so all three
                     // difficulties go into the same cache afterwards.
-                    if (j == 0) sd.CreateDB();
+                    if (j == 0) getDb.CreateDB();
 
                     ranking[j].text = string.Empty;
                     for (int i = 0; i < jsonNode["SayMyName"].Count; i++)
-                        sd.CreateRanking(jsonNode["SayMyName"][i]["user"], jsonNode["SayMyName"][i]["institute"], jsonNode["SayMyName"][i]["country"], jsonNode["SayMyName"][i]["Score"], jsonNode["SayMyName"][i]["Time"], jsonNode["SayMyName"][i]["Dificulty"]);
+                        getDb.CreateRanking(jsonNode["SayMyName"][i]["user"], jsonNode["SayMyName"][i]["institute"], jsonNode["SayMyName"][i]["country"], jsonNode["SayMyName"][i]["Score"], jsonNode["SayMyName"][i]["Time"], jsonNode["SayMyName"][i]["Dificulty"]);
 
                     int pos = 0;
-                    IEnumerable<Ranking> enm = sd.GetRanking(j+1);
+                    IEnumerable<Ranking> enm = getDb.GetRanking(j+1);
                     foreach (Ranking rankPrint in enm) {
                         pos++;
                         ranking[j].text += pos + ": " + rankPrint.ToString() + "\n";
