@@ -28,15 +28,15 @@ public class Options : MonoBehaviour {
             // Seeds an empty list so the parse below finds an array. next, check and countCards
             // treat exactly this string as "nothing selected".
             if (!PlayerPrefs.HasKey("Grupos"))PlayerPrefs.SetString("Grupos", @"{""Grupos"":[]}");
-            JSONNode grupoAtivo;
-            List<int> grupoAtivo2 = new List<int>();
-            grupoAtivo = JSON.Parse(PlayerPrefs.GetString("Grupos"));
-            for (int i = 0; i < grupoAtivo["Grupos"].Count; i++)grupoAtivo2.Add(grupoAtivo["Grupos"][i]);
+            JSONNode data;
+            List<int> grupoAtivo = new List<int>();
+            data = JSON.Parse(PlayerPrefs.GetString("Grupos"));
+            for (int i = 0; i < data["Grupos"].Count; i++)grupoAtivo.Add(data["Grupos"][i]);
             foreach (Group group in cards.GetGroups()) {
                 Toggle a = Instantiate(toggle, gPanel.transform);
                 a.name = group.nome;
                 a.GetComponentInChildren<Text>().text = group.nome;
-                a.isOn = grupoAtivo2.Contains(group.id) ? true : false;
+                a.isOn = grupoAtivo.Contains(group.id) ? true : false;
                 // The toggle's value is ignored and the id's membership is flipped, so isOn is set
                 // before the listener is added to keep the initial state from firing it.
                 a.onValueChanged.AddListener((id) => optionGrupos(group.id));
@@ -72,9 +72,9 @@ public class Options : MonoBehaviour {
     public void optionGrupos(int id) {
         List<int> grupoAtivo = new List<int>();
 
-        JSONNode ba = JSON.Parse(PlayerPrefs.GetString("Grupos"));
+        JSONNode data = JSON.Parse(PlayerPrefs.GetString("Grupos"));
         
-        for (int i = 0; i < ba["Grupos"].Count; i++)grupoAtivo.Add(ba["Grupos"][i]);
+        for (int i = 0; i < data["Grupos"].Count; i++)grupoAtivo.Add(data["Grupos"][i]);
 
         if (grupoAtivo.Contains(id)) grupoAtivo.Remove(id);
         else grupoAtivo.Add(id);
@@ -82,16 +82,16 @@ public class Options : MonoBehaviour {
         // Builds the array text by hand, so [2,5] for two ids and "[]" for none, because the comma
         // trim applies only when a comma is present.
         string ids = "["; //{"Grupos":[]}
-        foreach (int pom in grupoAtivo) ids += pom + ",";
+        foreach (int grupo in grupoAtivo) ids += grupo + ",";
         if (ids[ids.Length - 1] == ',') ids = ids.Substring(0, ids.Length - 1);
         ids += "]";
         Debug.Log(ids);
 
-        ba["Grupos"] = JSON.Parse(ids);
-        Debug.Log(ba.ToString());
+        data["Grupos"] = JSON.Parse(ids);
+        Debug.Log(data.ToString());
         // The emptiness checks compare against this text, so an empty list must serialize to
         // exactly {"Grupos":[]}.
-        PlayerPrefs.SetString("Grupos", ba.ToString());
+        PlayerPrefs.SetString("Grupos", data.ToString());
         
         countCards();
         check();
