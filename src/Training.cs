@@ -173,15 +173,15 @@ public class Training : MonoBehaviour {
 
 		JSONNode json;
 
-		List<int> vg = new List<int>();
+		List<int> grupos = new List<int>();
 		
 		json = JSONNode.Parse(PlayerPrefs.GetString("Grupos"));
 
 		for(int i=0;i<json["Grupos"].Count;i++){
-			vg.Add(json["Grupos"][i].AsInt);
+			grupos.Add(json["Grupos"][i].AsInt);
 		}
 
-		int total = vg.Count;
+		int total = grupos.Count;
 		int reais = 0;
 		foreach(Group a in cards.GetGroups()) reais++;
 		if(total==0) total = reais;
